@@ -8,7 +8,7 @@ namespace DriveUpgradeTool
 {
     public class Drive
     {
-        private clsTools objTools = null ;
+        private clsTools objTools = new clsTools();
         private clsRS232 objRS232 = null ;
         private DateTime startTime ;
         private string[] arrLinesBuffer ;
