@@ -620,9 +620,9 @@ namespace DriveUpgradeTool
                     sFullFilePath = path;
                 }
             }
-            // A path without a drive colon is made relative to the executable's folder; UNC paths
-            // have no colon and are treated as relative too.
-            if (!path.Contains(":"))
+            // A path with neither a drive colon nor a root is made relative to the executable's
+            // folder.
+            if (!path.Contains(":") && !Path.IsPathRooted(path))
             {
                 sFullFilePath = path.Insert(0, filInfo.DirectoryName + "\\");
             }
@@ -896,7 +896,7 @@ namespace DriveUpgradeTool
                     loopCounter = sRetVal.IndexOf(var);
                     if (sRetVal.Contains(var.Substring(0, var.Length - 2)))
                     {
-                        Buffer = sRetVal.Split(Environment.NewLine.ToCharArray());
+                        Buffer = sRetVal.Split("\r\n".ToCharArray());
                         // The reply is split on both CR and LF, giving an empty element between
                         // them, so the value is the third element after the echoed command.
                         if (Buffer[0] == var)

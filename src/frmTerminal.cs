@@ -261,13 +261,13 @@ namespace DriveUpgradeTool
                         }
                     }
                     // A parameter list may be given as a bare name. For example, "1" becomes "<exe
-                    // directory>\1.par". A name with no dot gets ".par", and a name with no drive
-                    // colon is taken from the program directory.
+                    // directory>\1.par". A name with no dot gets ".par", and a name with neither a
+                    // drive colon nor a root is taken from the program directory.
                     if (strDownloadType == "Parameter")
                     {
                         if (!strFileName.Contains("."))
                             strFileName = strFileName.Insert(strFileName.Length, ".par");
-                        if (!strFileName.Contains(@":"))
+                        if (!strFileName.Contains(@":") && !Path.IsPathRooted(strFileName))
                             strFileName = strFileName.Insert(0, oFileInfo.DirectoryName + @"\");
                     }
                 }
@@ -539,9 +539,7 @@ namespace DriveUpgradeTool
             {
                 // Keeps the folder of the chosen file as the starting folder of the next dialog.
                 // For example, "D:\fw\a.bin" leaves "D:\fw".
-                strFirmwarePath = strFileName.Remove(
-                                    strFileName.LastIndexOf('\\'),
-                                    strFileName.Length - strFileName.LastIndexOf('\\'));
+                strFirmwarePath = Path.GetDirectoryName(strFileName);
 
                 if (objtools.DialogOKCancel("Please Check : " + Environment.NewLine +
                                         "24V-connection" + Environment.NewLine +
@@ -852,10 +850,10 @@ namespace DriveUpgradeTool
         }
 
         /// <summary>
-        /// On the command-line path, a name with no drive colon at index 1 or later is made
-        /// relative to the current working directory. For example, "7rel.500" becomes
+        /// On the command-line path, a name with no drive colon at index 1 or later and no root is
+        /// made relative to the current working directory. For example, "7rel.500" becomes
         /// "&lt;cwd&gt;\7rel.500". A path built by frmTerminal_Load for a parameter list already
-        /// contains a colon and is left as it is.
+        /// contains a colon or a root and is left as it is.
         /// </summary>
         private bool checkFile2Download()
         {
@@ -863,7 +861,7 @@ namespace DriveUpgradeTool
 
             if (bNoGUI)
             {
-                if (strFileName.IndexOf(":") < 1)
+                if (strFileName.IndexOf(":") < 1 && !Path.IsPathRooted(strFileName))
                 {
                     prePath = System.Environment.CurrentDirectory;
                     prePath = prePath.Insert(prePath.Length, @"\");
