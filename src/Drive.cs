@@ -211,8 +211,8 @@ namespace DriveUpgradeTool
             // records, so only data records are written.
             for (i = 1; i < (arrLinesBuffer.Length - 2); i++)
             {
-                // Characters 2..3 are the record byte count; doubling it gives a character index
-                // bound, so data is read from position 10 up to twice the count.
+                // Characters 2..3 are the record byte count: 3 address bytes, the data and 1
+                // checksum byte, so data is read from position 10 up to twice the count.
                 Module1.str2hex(arrLinesBuffer[i].Substring(2, 2), ref uiHexValue2);
 
                 Module1.str2hex(arrLinesBuffer[i].Substring(4, 6), ref uiHexValue);
@@ -222,7 +222,7 @@ namespace DriveUpgradeTool
                 // Each pass writes one byte: address register, data register, then trigger, with
                 // uiHexValue incremented per byte so consecutive bytes go to consecutive
                 // addresses.
-                for (j = 10; j < k; j += 2) // skip firse 5 chars of the line and then use only the data with 2 chars
+                for (j = 10; j <= k; j += 2) // skip firse 5 chars of the line and then use only the data with 2 chars
                 {                        
                     // The address is sent in decimal ("G" format) while the data byte is sent with
                     // a 0X prefix.
@@ -245,6 +245,7 @@ namespace DriveUpgradeTool
 
         public bool verifyFlashedPosIoFirmware()
         {
+            uint uiHexValue2 = 0;
             uint uiHexValue = 0;
             int i;
             int j;
@@ -281,16 +282,16 @@ namespace DriveUpgradeTool
 
             for (i = 1; i < arrLinesBuffer.Length - 2; i++)
             {
-                // Only the byte count is parsed here; the address sent below is the record's raw
-                // hex text, the same for every byte of the line.
+                // The address is sent as flash sends it: in decimal, counted up for each byte.
                 Module1.str2hex(arrLinesBuffer[i].Substring(2, 2), ref uiHexValue);
+                Module1.str2hex(arrLinesBuffer[i].Substring(4, 6), ref uiHexValue2);
 
                 k = (int)uiHexValue;
                 k = k * 2;
-                for (j = 10; j < k; j += 2) // skip firse 5 chars of the line and then use only the data with 2 chars
+                for (j = 10; j <= k; j += 2) // skip firse 5 chars of the line and then use only the data with 2 chars
                 {
                     // write ROM address
-                    objRS232.SendString(sMemory + arrLinesBuffer[i].Substring(4, 6) + Environment.NewLine); // combine both together
+                    objRS232.SendString(sMemory + string.Format("{0:G}", (int)uiHexValue2) + Environment.NewLine); // combine both together
                     objTools.delayt(10);
                     // set write flag
                     objRS232.SendString(sMemory2 + Environment.NewLine);
@@ -301,13 +302,14 @@ namespace DriveUpgradeTool
                     {
                         // check data
                         sWord2Read2 = readVarFromDrive(sWord2Write2);
-                        // Comparison is exact string equality with the two hex characters from the
-                        // upper-cased file, so the reply must match that form.
-                        if (sWord2Read2 != arrLinesBuffer[i].Substring(j, 2))// chek data
+                        // The drive answers the byte as "0x00XX", so the two hex characters from
+                        // the upper-cased file are compared in that form.
+                        if (sWord2Read2 != "0x00" + arrLinesBuffer[i].Substring(j, 2))// chek data
                         {
                             bRetCode = false;
                         }
                     }
+                    uiHexValue2++;
                 }
             }
 
