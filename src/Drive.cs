@@ -43,6 +43,7 @@ namespace DriveUpgradeTool
         private const int FD_parameter = 5;
         private const int FD_plcdown   = 2;
         private const int FD_plcup     = 7;
+        private const int FD_posio     = 6;
         private int nErrNr = 0;
         private string sFullFilePath = "";
         private string[] sErrorStringTable;
@@ -406,6 +407,11 @@ namespace DriveUpgradeTool
             {
                 sFunction = "PLCUpload";
                 return FD_plcup;
+            }
+            else if (function.ToUpper() == "POSIOFIRMWARE")
+            {
+                sFunction = "PosIoFirmware";
+                return FD_posio;
             }
             return 0;
         }
