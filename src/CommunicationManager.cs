@@ -133,8 +133,8 @@ namespace DriveUpgradeTool
                 {
                     objRS232.SendString("DIS" + "\r");
                     objTools.delayt(300);
-                    // iDownloadState only changes on this path. Every other path leaves it as it
-                    // was, which is 0 after construction.
+                    // iDownloadState is set only on this path; Download clears it to 0 before
+                    // each run.
                     iDownloadState = 3;// Interpeter-turn off
                 }
                 else
