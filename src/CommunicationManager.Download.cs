@@ -157,7 +157,7 @@ namespace DriveUpgradeTool
 
             GetLinesFromFile(driveStatus.getFilePath());
             flushAllBuffers();
-            answer = sendAndWait(((char)ENQ).ToString(), 0);
+            answer = sendAndWait(((char)ENQ).ToString());
             if (answer == ACK)
             {
                 objRS232.SendString(driveStatus.getFileName() + "\r\n", 0.5);
@@ -187,10 +187,10 @@ namespace DriveUpgradeTool
                 {
                     continue;
                 }
-                answer = sendAndWait(arrLinesBuffer[i] + "\r", 0);
+                answer = sendAndWait(arrLinesBuffer[i] + "\r");
                 if (answer == NAK)
                 {
-                    answer = sendAndWait(arrLinesBuffer[i] + "\r", 0);
+                    answer = sendAndWait(arrLinesBuffer[i] + "\r");
                 }
                 if (answer != ACK)
                 {
@@ -209,7 +209,7 @@ namespace DriveUpgradeTool
                 }
             }
 
-            if (sendAndWait(((char)EOT).ToString(), 0) != ACK)
+            if (sendAndWait(((char)EOT).ToString()) != ACK)
             {
                 ShowInfo(System.Environment.NewLine + "The drive did not close the file." + System.Environment.NewLine);
                 m_b_failed = true;
@@ -222,11 +222,11 @@ namespace DriveUpgradeTool
         /// <summary>
         /// Sends data and returns the first character the drive answers within ReceiveDelay, or -1.
         /// </summary>
-        private int sendAndWait(String data, double dblWaitTimeInSEC)
+        private int sendAndWait(String data)
         {
             int answer;
 
-            objRS232.SendString(data, dblWaitTimeInSEC);
+            objRS232.SendString(data, 0);
             dtStopTimeWhile = DateTime.Now.AddMilliseconds(ReceiveDelay);
             answer = objRS232.ReceiveCharAsInteger();
             while (answer < 0 && DateTime.Now < dtStopTimeWhile)
