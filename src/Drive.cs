@@ -160,19 +160,19 @@ namespace DriveUpgradeTool
             if (maxAddrInSRecord > 0L)
             {
                 sRetString = readVarFromDrive(sMemoir + " " + sPosIoSector1);
-                objRS232.SendString(sFlash);
+                objRS232.SendString(sFlash + Environment.NewLine);
             }
             // The next sector is erased only when stillBusy reports the previous erase finished;
             // the wait is up to 10 s each.
             if (((maxAddrInSRecord > 32768L) && !stillBusy(10000)))
             {
                 sRetString = readVarFromDrive(sMemoir + " " + sPosIoSector2);
-                objRS232.SendString(sFlash);
+                objRS232.SendString(sFlash + Environment.NewLine);
             }
             if (((maxAddrInSRecord > 65536L) && !stillBusy(10000)))
             {
                 sRetString = readVarFromDrive(sMemoir + " " + sPosIoSector3);
-                objRS232.SendString(sFlash);
+                objRS232.SendString(sFlash + Environment.NewLine);
             }
         }
 
@@ -208,9 +208,9 @@ namespace DriveUpgradeTool
                 sWord2Write = "MW " + sPosIoBaseAddress + "40E";
             }
 
-            // Skips the first line (S0 header) and the last two lines, taken to be the trailing
-            // records, so only data records are written.
-            for (i = 1; i < (arrLinesBuffer.Length - 2); i++)
+            // Skips the first line (S0 header). A trailing record (S5, S8) holds no data: its count
+            // covers only its address and checksum, so the loop below writes nothing for it.
+            for (i = 1; i < arrLinesBuffer.Length; i++)
             {
                 // Characters 2..3 are the record byte count: 3 address bytes, the data and 1
                 // checksum byte, so data is read from position 10 up to twice the count.
@@ -240,7 +240,8 @@ namespace DriveUpgradeTool
                 }
             }
 
-            // bRetCode is never changed here, so this always returns false.
+            // Every data byte has been written; verifyFlashedPosIoFirmware checks them.
+            bRetCode = true;
             return bRetCode ;
         }
 
@@ -281,7 +282,7 @@ namespace DriveUpgradeTool
 
             bRetCode = true ;
 
-            for (i = 1; i < arrLinesBuffer.Length - 2; i++)
+            for (i = 1; i < arrLinesBuffer.Length; i++)
             {
                 // The address is sent as flash sends it: in decimal, counted up for each byte.
                 Module1.str2hex(arrLinesBuffer[i].Substring(2, 2), ref uiHexValue);
@@ -823,9 +824,9 @@ namespace DriveUpgradeTool
                 intPtr = new IntPtr(unmanagedPointer);
                 Marshal.FreeHGlobal(intPtr);
             }
-            // The hex-parsed type must fall in 700..799 for the POSIO base address to be detected;
-            // otherwise sPosIoBaseAddress stays empty.
-            if ((bRetCode) && ((hDetServoStar >= 700) &&  (hDetServoStar <800)))
+            // The hex-parsed type must fall in 0x700..0x7FF (type text "07xx") for the POSIO base
+            // address to be detected; otherwise sPosIoBaseAddress stays empty.
+            if ((bRetCode) && ((hDetServoStar >= 0x700) &&  (hDetServoStar < 0x800)))
             {
                 Buffer = readVarFromDrive("UPDATE");
                 if (Buffer.IndexOf("POSIO") >= 0)
@@ -886,17 +887,17 @@ namespace DriveUpgradeTool
 
             objRS232.SendString(var + Environment.NewLine);
             tTimeout500 = System.DateTime.Now.AddMilliseconds(500);
-            // Overall limit is 10 s; at most 10 reads of 100 ms are spent waiting for the echo,
-            // after which the outer loop spins until the limit.
+            // Overall limit is 10 s; at most 10 reads of 100 ms are spent waiting for the echo and
+            // the prompt that ends the answer, after which the outer loop spins until the limit.
             tTimeout2 = System.DateTime.Now.AddMilliseconds(10000);
             while (tTimeout2 >= System.DateTime.Now)
             {
                 // The echo is matched without the last two characters of the command, so var must
-                // be at least two characters long.
-                while ((!(sRetVal.Contains(var.Substring(0, var.Length - 2)))) && (i < maxloop))
+                // be at least two characters long. Pieces that come apart are added up.
+                while ((!(sRetVal.Contains(var.Substring(0, var.Length - 2)) && (sRetVal.EndsWith("-->") || sRetVal.EndsWith("MON> ")))) && (i < maxloop))
                 {
                     objTools.delayt(100);
-                    sRetVal = objRS232.ReceiveString();
+                    sRetVal += objRS232.ReceiveString();
                     i++;
                 }
                 if (!string.IsNullOrEmpty(sRetVal))
@@ -906,8 +907,9 @@ namespace DriveUpgradeTool
                     {
                         Buffer = sRetVal.Split("\r\n".ToCharArray());
                         // The reply is split on both CR and LF, giving an empty element between
-                        // them, so the value is the third element after the echoed command.
-                        if (Buffer[0] == var)
+                        // them, so the value is the third element after the echoed command; it is
+                        // taken only once the prompt has ended the answer.
+                        if ((Buffer[0] == var) && (sRetVal.EndsWith("-->") || sRetVal.EndsWith("MON> ")))
                         {
                             sRetCode = Buffer[2];
                             return sRetCode;

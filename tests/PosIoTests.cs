@@ -18,6 +18,14 @@ namespace DriveUpgradeTool.Tests
                 Assert.Equal(1, manager.getError());
                 byte[] card = drive.PosIoCard();
                 Assert.Equal(new byte[] { 0xFF, 0x3F, 0xA5, 0xFF }, new[] { card[0xFF], card[0x100], card[0x101], card[0x102] });
+                Assert.True(manager.driveStatus.flashPosIoFirmware());
+
+                // An image that ends with its termination record alone, with no count record.
+                manager.Download(drive.Port, 38400, 115200, drive.Write("posio2.s", "S005000046575D\r\nS2060002001122C4\r\nS804000200F9\r\n"));
+
+                Assert.Equal(1, manager.getError());
+                card = drive.PosIoCard();
+                Assert.Equal(new byte[] { 0xFF, 0xFF, 0x11, 0x22 }, new[] { card[0x100], card[0x101], card[0x200], card[0x201] });
             }
         }
 

@@ -173,7 +173,7 @@ namespace DriveStandIn
                 return;
             }
             if (verb == "DRIVE")
-                reply = "S" + int.Parse(type.Substring(1)).ToString("X4") + "0500 " + type;
+                reply = "S0" + type.Substring(1) + "0500 " + type;
             else if (verb == "UPDATE")
                 reply = posio ? "FIRMWARE POSIO" : "FIRMWARE";
             else if (verb == "OPTION")
