@@ -265,8 +265,8 @@ namespace DriveUpgradeTool
                 char_length = objRS232.ReceiveCharAsInteger();
                 // Line feed (10) ends the name and is never appended, so a CR sent before it stays
                 // in the string until Trim removes it. For example, "ABC.TXT\r\n" returns
-                // "ABC.TXT".
-                if (char_length != 10)
+                // "ABC.TXT". A negative value (nothing has come yet) is not appended either.
+                if (char_length != 10 && char_length >= 0)
                 {
                     filename = filename + Convert.ToChar(char_length);  //converts the integer representation of chararcter to char
                 }

@@ -199,17 +199,14 @@ namespace DriveUpgradeTool
                 }
 
                 dtTimePredefine_ = DateTime.Now.AddSeconds(dblWaitTimeInSEC);
-                // The loop only leaves once the output buffer is empty and the deadline has
-                // passed, so each send takes at least dblWaitTimeInSEC (10 s by default).
+                // The loop leaves once the output buffer is empty, or at the deadline
+                // (dblWaitTimeInSEC, 10 s by default) when it does not drain.
                 while (true)								                // wait until sender is empty
                 {
-                    if (mSP.BytesToWrite == 0)				          // wait until all data is sent
+                    dtLoopTime_ = System.DateTime.Now;
+                    if (mSP.BytesToWrite == 0 || dtTimePredefine_ <= dtLoopTime_)				          // wait until all data is sent
                     {
-                        dtLoopTime_ = System.DateTime.Now;
-                        if (dtTimePredefine_ <= dtLoopTime_)
-                        {
-                            break;
-                        }
+                        break;
                     }
                     Thread.Sleep(iDelayIdleTime);
                     Application.DoEvents();
@@ -239,17 +236,13 @@ namespace DriveUpgradeTool
                     mSP.Write(byChar.ToString());
                     while (true)					// wait until echo char is readed
                     {
-                        // Leaves only when the echoed char matches and the whole deadline has
-                        // passed, so the first character blocks for the full wait (100 s by
+                        // Leaves when the echoed char matches, or at the deadline (100 s by
                         // default); ReadChar throws TimeoutException after 3000 ms with no echo,
                         // and nothing here catches it.
-                        if (mSP.ReadChar() == acSend_[i_])
+                        dtLoopTime_ = System.DateTime.Now;
+                        if (mSP.ReadChar() == acSend_[i_] || dtTimePredefine_ <= dtLoopTime_)
                         {
-                            dtLoopTime_ = System.DateTime.Now;
-                            if (dtTimePredefine_ <= dtLoopTime_)
-                            {
-                                break;
-                            }
+                            break;
                         }
                         Thread.Sleep(1);
                         Application.DoEvents();
@@ -265,9 +258,7 @@ namespace DriveUpgradeTool
         }
         public void SendStringDelayed(string data, int iDelayTime)
         {
-            // The iDelayTime argument is not passed on; iDelayIdleTime (20 by default) is used as
-            // the loop count instead.
-            SendStringDelayed(data, iDelayIdleTime, 100);
+            SendStringDelayed(data, iDelayTime, 100);
         }
         public void SendStringDelayed(string data, int iDelayTime, double dblWaitTimeInSEC)
         {
@@ -297,13 +288,10 @@ namespace DriveUpgradeTool
                 dtTimePredefine_ = DateTime.Now.AddSeconds(dblWaitTimeInSEC);
                 while (true)					// wait until sender is empty
                 {
-                    if (mSP.BytesToWrite == 0)				// wait until all data is sent
+                    dtLoopTime_ = System.DateTime.Now;
+                    if (mSP.BytesToWrite == 0 || dtTimePredefine_ <= dtLoopTime_)				// wait until all data is sent
                     {
-                        dtLoopTime_ = System.DateTime.Now;
-                        if (dtTimePredefine_ <= dtLoopTime_)
-                        {
-                            break;
-                        }
+                        break;
                     }
                     Thread.Sleep(iDelayIdleTime);
                     Application.DoEvents();
@@ -395,9 +383,7 @@ namespace DriveUpgradeTool
         {
             bool rReturnWert;
 
-            // ReceivedBytesThreshold is a setting (1 by default), not a byte count, so this stays
-            // true whether or not data has arrived.
-            if (mSP.ReceivedBytesThreshold > 0)
+            if ((mSP.IsOpen) && (mSP.BytesToRead > 0))
             {
                 rReturnWert = true;
             }
