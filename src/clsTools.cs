@@ -69,8 +69,7 @@ namespace DriveUpgradeTool
             {
                 ofdOpenFileDialog.InitialDirectory = strdirectory;
             }
-            // The strfilter argument is not applied; the filter is always all files.
-            ofdOpenFileDialog.Filter = "All files (*.*)|*.*";
+            ofdOpenFileDialog.Filter = strfilter;
             ofdOpenFileDialog.FilterIndex = 1;
             ofdOpenFileDialog.RestoreDirectory = true;
 
@@ -109,8 +108,8 @@ namespace DriveUpgradeTool
             try
             {
                 sw_ = null;
-                // AddLines true appends, false overwrites; the writer is not disposed if a write
-                // throws before Close.
+                // AddLines true appends, false overwrites; the writer is also closed when a write
+                // throws.
                 sw_ = new StreamWriter(FileName, AddLines, Encoding.Default);
                 if (CrLf)
                 {
@@ -130,6 +129,13 @@ namespace DriveUpgradeTool
                 throw new Exception("TextFileWrite([Pls check the start-directory]): EXCEPTION: " + exc_.Message + "| " +
                       Environment.NewLine +
                       "STACK-TRACE: " + exc_.StackTrace);
+            }
+            finally
+            {
+                if (sw_ != null)
+                {
+                    sw_.Dispose();
+                }
             }
         }
 
@@ -164,6 +170,13 @@ namespace DriveUpgradeTool
                 throw new Exception("clsTools(): EXCEPTION: " + exc_.Message + "| " +
                       Environment.NewLine +
                       "STACK-TRACE: " + exc_.StackTrace);
+            }
+            finally
+            {
+                if (sr_ != null)
+                {
+                    sr_.Dispose();
+                }
             }
         }
 

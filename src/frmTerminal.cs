@@ -68,7 +68,7 @@ namespace DriveUpgradeTool
                 strInIFileName = "UpgradeTool.ini";
                 strRS232 = "COM1";
                 strBaud1 = "38400";
-                strBaud2 = "115000";
+                strBaud2 = "115200";
                 strServoStar = "S300";
                 strFirmwarePath = "";
                 strDownloadType = "Firmware";
