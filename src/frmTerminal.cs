@@ -23,7 +23,7 @@ namespace DriveUpgradeTool
         private RadioButton rbtnSR600;
         private Label Revision_text;
         private RadioButton rbtnFirmware;
-        private ComboBox cboSeriaPortlNo;
+        private ComboBox cboSerialPortNo;
         private RichTextBox txtData;
         private ProgressBar progressBar1;
         private Button btnFWDownload;
@@ -33,7 +33,7 @@ namespace DriveUpgradeTool
         private RadioButton rbtnPLC;
         private RadioButton rbtnMDB;
         private Button AbortButton;
-        private RadioButton rbntParameter;
+        private RadioButton rbtnParameter;
         private clsTools objtools;
         private String strOldLine;
         private String strOldLine1;
@@ -51,7 +51,7 @@ namespace DriveUpgradeTool
         public RadioButton[] aServoStarSel;
         public RadioButton[] aFunctionSel;
         private Button showBatchInfo;
-        private RadioButton rbntPOS_IO_Firmware;
+        private RadioButton rbtnPOS_IO_Firmware;
         private Label label1;
         public bool bNoGUI;
 
@@ -90,14 +90,14 @@ namespace DriveUpgradeTool
                 aFunctionSel[4] = rbtnLookup;
                 aFunctionSel[2] = rbtnPLC;
                 aFunctionSel[3] = rbtnMDB;
-                aFunctionSel[5] = rbntParameter;
-                aFunctionSel[6] = rbntPOS_IO_Firmware;
+                aFunctionSel[5] = rbtnParameter;
+                aFunctionSel[6] = rbtnPOS_IO_Firmware;
             }
             catch
             { this.Dispose(true); throw; }
         }
 
-        private void irp()
+        private void releaseResources()
         {
         }
 
@@ -107,7 +107,7 @@ namespace DriveUpgradeTool
             {
                 try
                 {
-                    irp();
+                    releaseResources();
                 }
                 finally
                 {
@@ -203,8 +203,8 @@ namespace DriveUpgradeTool
             commManager.IncrementProgressBar += new CommunicationManager.IncrementProgressBarEventHandler(commManager_IncrementProgressBar);
             commManager.ResetProgressBar += new CommunicationManager.ResetProgressBarEventHandler(commManager_ResetProgressBar);
 
-            cboSeriaPortlNo.Items.Clear();
-            cboSeriaPortlNo.Items.AddRange(SerialPort.GetPortNames());
+            cboSerialPortNo.Items.Clear();
+            cboSerialPortNo.Items.AddRange(SerialPort.GetPortNames());
 
 
 
@@ -317,9 +317,9 @@ namespace DriveUpgradeTool
 
             // The combo box lists only the ports present now. A saved port that has since gone
             // away is reported, and nothing is selected.
-            if (cboSeriaPortlNo.Items.Contains(strRS232))
+            if (cboSerialPortNo.Items.Contains(strRS232))
             {
-                cboSeriaPortlNo.SelectedText = strRS232;
+                cboSerialPortNo.SelectedText = strRS232;
 
             }
             else
@@ -400,15 +400,15 @@ namespace DriveUpgradeTool
         /// The parameter is true while a download runs. Abort is the only control that is enabled
         /// in that state, and it is disabled again afterwards.
         /// </summary>
-        private void deactivateGUI4Download(bool activate)
+        private void deactivateGUI4Download(bool deactivate)
         {
-            Drive_Panel.Enabled = !activate;
-            Panel_DownloadType.Enabled = !activate;
-            cboSeriaPortlNo.Enabled = !activate;
-            btnFWDownload.Enabled = !activate;
-            boxDebug.Enabled = !activate;
-            showBatchInfo.Enabled = !activate;
-            AbortButton.Enabled = activate;
+            Drive_Panel.Enabled = !deactivate;
+            Panel_DownloadType.Enabled = !deactivate;
+            cboSerialPortNo.Enabled = !deactivate;
+            btnFWDownload.Enabled = !deactivate;
+            boxDebug.Enabled = !deactivate;
+            showBatchInfo.Enabled = !deactivate;
+            AbortButton.Enabled = deactivate;
         }
 
         /// <summary>
@@ -441,13 +441,13 @@ namespace DriveUpgradeTool
         /// means there is no settings file, and every default is kept. Text after a second '=' on a
         /// line is dropped.
         /// </summary>
-        private void GetInIData(String strFileName)
+        private void GetInIData(String strInIFileName)
         {
             String[] strSplitLine;
             int i;
 
             String[] delimiterChars = { Environment.NewLine };
-            String[] lines = objtools.ReadTextFile(strFileName).Split(delimiterChars, System.StringSplitOptions.RemoveEmptyEntries);
+            String[] lines = objtools.ReadTextFile(strInIFileName).Split(delimiterChars, System.StringSplitOptions.RemoveEmptyEntries);
             strSplitLine = null;
             if (lines[0] != "NOFILE")
                 for (i = 0; i < lines.Length; ++i)
@@ -513,14 +513,14 @@ namespace DriveUpgradeTool
 
         private void UpdatetxtData(String strtext)
         {
-            int lastRow, lastColumn;
+            int lastRow, lastRowStart;
             if (strtext.IndexOf("%", 0) >= 0)
             {
                 // Int32.MaxValue is past the end of the text, so this returns the index of the
                 // last line.
                 lastRow = txtData.GetLineFromCharIndex(Int32.MaxValue);
-                lastColumn = txtData.GetFirstCharIndexFromLine(lastRow);
-                txtData.Text = txtData.Text.Substring(0, lastColumn);
+                lastRowStart = txtData.GetFirstCharIndexFromLine(lastRow);
+                txtData.Text = txtData.Text.Substring(0, lastRowStart);
             }
             txtData.AppendText(strtext);
         }
@@ -719,7 +719,7 @@ namespace DriveUpgradeTool
             CommunicationManager.m_b_posio_firmware = false;
         }
 
-        private void rbntPOS_IO_Firmware_CheckedChanged(object sender, EventArgs e)
+        private void rbtnPOS_IO_Firmware_CheckedChanged(object sender, EventArgs e)
         {
             commManager.driveStatus.setFunction("PosIoFirmware");
             strDownloadType = "PosIoFirmware";
@@ -733,10 +733,10 @@ namespace DriveUpgradeTool
             CommunicationManager.m_b_posio_firmware = true;
         }
 
-        private void cboSeriaPortlNo_SelectedIndexChanged(object sender, EventArgs e)
+        private void cboSerialPortNo_SelectedIndexChanged(object sender, EventArgs e)
         {
-            commManager.driveStatus.setCOMPort(cboSeriaPortlNo.SelectedItem.ToString());
-            this.strRS232 = cboSeriaPortlNo.SelectedItem.ToString();
+            commManager.driveStatus.setCOMPort(cboSerialPortNo.SelectedItem.ToString());
+            this.strRS232 = cboSerialPortNo.SelectedItem.ToString();
         }
 
         private void boxDebug_CheckedChanged(object sender, EventArgs e)
@@ -895,13 +895,13 @@ namespace DriveUpgradeTool
             this.rbtnSR400 = new System.Windows.Forms.RadioButton();
             this.rbtnSR600 = new System.Windows.Forms.RadioButton();
             this.boxDebug = new System.Windows.Forms.CheckBox();
-            this.cboSeriaPortlNo = new System.Windows.Forms.ComboBox();
+            this.cboSerialPortNo = new System.Windows.Forms.ComboBox();
             this.AbortButton = new System.Windows.Forms.Button();
             this.progressBar1 = new System.Windows.Forms.ProgressBar();
             this.Revision_text = new System.Windows.Forms.Label();
             this.Panel_DownloadType = new System.Windows.Forms.Panel();
-            this.rbntPOS_IO_Firmware = new System.Windows.Forms.RadioButton();
-            this.rbntParameter = new System.Windows.Forms.RadioButton();
+            this.rbtnPOS_IO_Firmware = new System.Windows.Forms.RadioButton();
+            this.rbtnParameter = new System.Windows.Forms.RadioButton();
             this.rbtnLookup = new System.Windows.Forms.RadioButton();
             this.rbtnPLC = new System.Windows.Forms.RadioButton();
             this.rbtnMDB = new System.Windows.Forms.RadioButton();
@@ -1006,15 +1006,15 @@ namespace DriveUpgradeTool
             this.boxDebug.UseVisualStyleBackColor = true;
             this.boxDebug.CheckedChanged += new System.EventHandler(this.boxDebug_CheckedChanged);
             // 
-            // cboSeriaPortlNo
+            // cboSerialPortNo
             // 
-            this.cboSeriaPortlNo.FormattingEnabled = true;
-            this.cboSeriaPortlNo.Location = new System.Drawing.Point(75, 81);
-            this.cboSeriaPortlNo.Name = "cboSeriaPortlNo";
-            this.cboSeriaPortlNo.Size = new System.Drawing.Size(69, 21);
-            this.cboSeriaPortlNo.Sorted = true;
-            this.cboSeriaPortlNo.TabIndex = 52;
-            this.cboSeriaPortlNo.SelectedIndexChanged += new System.EventHandler(this.cboSeriaPortlNo_SelectedIndexChanged);
+            this.cboSerialPortNo.FormattingEnabled = true;
+            this.cboSerialPortNo.Location = new System.Drawing.Point(75, 81);
+            this.cboSerialPortNo.Name = "cboSerialPortNo";
+            this.cboSerialPortNo.Size = new System.Drawing.Size(69, 21);
+            this.cboSerialPortNo.Sorted = true;
+            this.cboSerialPortNo.TabIndex = 52;
+            this.cboSerialPortNo.SelectedIndexChanged += new System.EventHandler(this.cboSerialPortNo_SelectedIndexChanged);
             // 
             // AbortButton
             // 
@@ -1048,8 +1048,8 @@ namespace DriveUpgradeTool
             // Panel_DownloadType
             // 
             this.Panel_DownloadType.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.Panel_DownloadType.Controls.Add(this.rbntPOS_IO_Firmware);
-            this.Panel_DownloadType.Controls.Add(this.rbntParameter);
+            this.Panel_DownloadType.Controls.Add(this.rbtnPOS_IO_Firmware);
+            this.Panel_DownloadType.Controls.Add(this.rbtnParameter);
             this.Panel_DownloadType.Controls.Add(this.rbtnLookup);
             this.Panel_DownloadType.Controls.Add(this.rbtnPLC);
             this.Panel_DownloadType.Controls.Add(this.rbtnMDB);
@@ -1059,29 +1059,29 @@ namespace DriveUpgradeTool
             this.Panel_DownloadType.Size = new System.Drawing.Size(212, 77);
             this.Panel_DownloadType.TabIndex = 60;
             // 
-            // rbntPOS_IO_Firmware
+            // rbtnPOS_IO_Firmware
             // 
-            this.rbntPOS_IO_Firmware.AutoSize = true;
-            this.rbntPOS_IO_Firmware.Location = new System.Drawing.Point(101, 49);
-            this.rbntPOS_IO_Firmware.Name = "rbntPOS_IO_Firmware";
-            this.rbntPOS_IO_Firmware.Size = new System.Drawing.Size(111, 17);
-            this.rbntPOS_IO_Firmware.TabIndex = 63;
-            this.rbntPOS_IO_Firmware.TabStop = true;
-            this.rbntPOS_IO_Firmware.Text = "POS I/O Firmware";
-            this.rbntPOS_IO_Firmware.UseVisualStyleBackColor = true;
-            this.rbntPOS_IO_Firmware.CheckedChanged += new System.EventHandler(this.rbntPOS_IO_Firmware_CheckedChanged);
+            this.rbtnPOS_IO_Firmware.AutoSize = true;
+            this.rbtnPOS_IO_Firmware.Location = new System.Drawing.Point(101, 49);
+            this.rbtnPOS_IO_Firmware.Name = "rbtnPOS_IO_Firmware";
+            this.rbtnPOS_IO_Firmware.Size = new System.Drawing.Size(111, 17);
+            this.rbtnPOS_IO_Firmware.TabIndex = 63;
+            this.rbtnPOS_IO_Firmware.TabStop = true;
+            this.rbtnPOS_IO_Firmware.Text = "POS I/O Firmware";
+            this.rbtnPOS_IO_Firmware.UseVisualStyleBackColor = true;
+            this.rbtnPOS_IO_Firmware.CheckedChanged += new System.EventHandler(this.rbtnPOS_IO_Firmware_CheckedChanged);
             // 
-            // rbntParameter
+            // rbtnParameter
             // 
-            this.rbntParameter.AutoSize = true;
-            this.rbntParameter.Location = new System.Drawing.Point(4, 49);
-            this.rbntParameter.Name = "rbntParameter";
-            this.rbntParameter.Size = new System.Drawing.Size(73, 17);
-            this.rbntParameter.TabIndex = 62;
-            this.rbntParameter.TabStop = true;
-            this.rbntParameter.Text = "Parameter";
-            this.rbntParameter.UseVisualStyleBackColor = true;
-            this.rbntParameter.CheckedChanged += new System.EventHandler(this.rbtnParameter_CheckedChanged);
+            this.rbtnParameter.AutoSize = true;
+            this.rbtnParameter.Location = new System.Drawing.Point(4, 49);
+            this.rbtnParameter.Name = "rbtnParameter";
+            this.rbtnParameter.Size = new System.Drawing.Size(73, 17);
+            this.rbtnParameter.TabIndex = 62;
+            this.rbtnParameter.TabStop = true;
+            this.rbtnParameter.Text = "Parameter";
+            this.rbtnParameter.UseVisualStyleBackColor = true;
+            this.rbtnParameter.CheckedChanged += new System.EventHandler(this.rbtnParameter_CheckedChanged);
             // 
             // rbtnLookup
             // 
@@ -1183,7 +1183,7 @@ namespace DriveUpgradeTool
             this.Controls.Add(this.Panel_DownloadType);
             this.Controls.Add(this.AbortButton);
             this.Controls.Add(this.Revision_text);
-            this.Controls.Add(this.cboSeriaPortlNo);
+            this.Controls.Add(this.cboSerialPortNo);
             this.Controls.Add(this.boxDebug);
             this.Controls.Add(this.progressBar1);
             this.Controls.Add(this.Drive_Panel);
