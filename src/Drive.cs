@@ -51,11 +51,11 @@ namespace DriveUpgradeTool
 
         private bool stillBusy(int maxWaitTime)
         {
-            bool bBusy;
+            bool bIdle;
             string sCommand = null;
             string sRetString = null;
 
-            bBusy = false;
+            bIdle = false;
             if (maxWaitTime <= 100)
             {
                 maxWaitTime = 100;
@@ -84,16 +84,16 @@ namespace DriveUpgradeTool
                 // readVarFromDrive keeps the loop going until stopTime.
                 if (sRetString.IndexOf("0x0000") >= 0)
                 {
-                    bBusy = true;
+                    bIdle = true;
                 }
-                if (bBusy)
+                if (bIdle)
                     break ;
             }
             while (stopTime >= System.DateTime.Now);
             // Returns true when the status register read showed no "0x0000" within the wait
             // window, i.e. the module did not report the expected idle pattern; callers treat true
             // as "still busy". The wait is clamped to 100..10000 ms.
-            return (bBusy == false ? true : false);
+            return (bIdle == false ? true : false);
         }
 
         private bool validatePosIoSRecFile()
@@ -136,9 +136,8 @@ namespace DriveUpgradeTool
         public void deletePosIoFirmware()
         {
             string sFlash;
-            string sMemoir = null;
+            string sMemory = null;
             sFlash = null;
-            string sRetString;
 
             // Reloads the file so maxAddrInSRecord reflects the image about to be written; erasing
             // depends on it.
@@ -146,12 +145,12 @@ namespace DriveUpgradeTool
 
             if (bFirmwareActive)
             {
-                sMemoir = "MEML " + sPosIoBaseAddress + "400";
+                sMemory = "MEML " + sPosIoBaseAddress + "400";
                 sFlash = "MEMW " + sPosIoBaseAddress + "40A 0X100";
             }
             else if (bMonitorActive)
             {
-                sMemoir = "ML " + sPosIoBaseAddress + "400";
+                sMemory = "ML " + sPosIoBaseAddress + "400";
                 sFlash = "MW " + sPosIoBaseAddress + "40A 0X100";
             }
             // Sectors are 0x8000 (32768) bytes apart, so each further sector is erased only when
@@ -159,32 +158,31 @@ namespace DriveUpgradeTool
             // sectors 1 and 2.
             if (maxAddrInSRecord > 0L)
             {
-                sRetString = readVarFromDrive(sMemoir + " " + sPosIoSector1);
+                readVarFromDrive(sMemory + " " + sPosIoSector1);
                 objRS232.SendString(sFlash + Environment.NewLine);
             }
             // The next sector is erased only when stillBusy reports the previous erase finished;
             // the wait is up to 10 s each.
             if (((maxAddrInSRecord > 32768L) && !stillBusy(10000)))
             {
-                sRetString = readVarFromDrive(sMemoir + " " + sPosIoSector2);
+                readVarFromDrive(sMemory + " " + sPosIoSector2);
                 objRS232.SendString(sFlash + Environment.NewLine);
             }
             if (((maxAddrInSRecord > 65536L) && !stillBusy(10000)))
             {
-                sRetString = readVarFromDrive(sMemoir + " " + sPosIoSector3);
+                readVarFromDrive(sMemory + " " + sPosIoSector3);
                 objRS232.SendString(sFlash + Environment.NewLine);
             }
         }
 
         public bool flashPosIoFirmware()
         {
-            uint uiHexValue2 = 0;
-            uint uiHexValue = 0;
+            uint uiByteCount = 0;
+            uint uiAddress = 0;
             int i;
             int j;
             int k;
             string sFlash ;
-            string sRetString ;
             string sWord2Write;            
             string sMemory = null;
             string sMemory2 = null;
@@ -214,29 +212,29 @@ namespace DriveUpgradeTool
             {
                 // Characters 2..3 are the record byte count: 3 address bytes, the data and 1
                 // checksum byte, so data is read from position 10 up to twice the count.
-                Module1.str2hex(arrLinesBuffer[i].Substring(2, 2), ref uiHexValue2);
+                Module1.str2hex(arrLinesBuffer[i].Substring(2, 2), ref uiByteCount);
 
-                Module1.str2hex(arrLinesBuffer[i].Substring(4, 6), ref uiHexValue);
+                Module1.str2hex(arrLinesBuffer[i].Substring(4, 6), ref uiAddress);
                 
-                k = (int)uiHexValue2;
+                k = (int)uiByteCount;
                 k = k * 2;
                 // Each pass writes one byte: address register, data register, then trigger, with
-                // uiHexValue incremented per byte so consecutive bytes go to consecutive
+                // uiAddress incremented per byte so consecutive bytes go to consecutive
                 // addresses.
                 for (j = 10; j <= k; j += 2) // skip firse 5 chars of the line and then use only the data with 2 chars
                 {                        
                     // The address is sent in decimal ("G" format) while the data byte is sent with
                     // a 0X prefix.
-                    sWord2Write = string.Format("{0:G}", (int)uiHexValue);
-                    sRetString = readVarFromDrive(sMemory + sWord2Write);
+                    sWord2Write = string.Format("{0:G}", (int)uiAddress);
+                    readVarFromDrive(sMemory + sWord2Write);
                     objTools.delayt(10);
-                    sRetString = readVarFromDrive(sMemory2 + "0X" + arrLinesBuffer[i].Substring(j, 2)); 
+                    readVarFromDrive(sMemory2 + "0X" + arrLinesBuffer[i].Substring(j, 2)); 
                     objTools.delayt(10);
-                    sRetString = readVarFromDrive(sFlash);
+                    readVarFromDrive(sFlash);
                     // The busy result is ignored here; the 100 ms poll only paces the next byte.
                     stillBusy(100);
                     
-                    uiHexValue++;
+                    uiAddress++;
                 }
             }
 
@@ -247,22 +245,17 @@ namespace DriveUpgradeTool
 
         public bool verifyFlashedPosIoFirmware()
         {
-            uint uiHexValue2 = 0;
-            uint uiHexValue = 0;
+            uint uiAddress = 0;
+            uint uiByteCount = 0;
             int i;
             int j;
             int k;
             string sWord2Read2 ;
-            string sWord2Read ;
             bool bRetCode;
             string sMemory = null;
             string sMemory2 = null;
             string sWord2Write = null;
             string sWord2Write2 = null;
-            sMemory2 = null;
-            sWord2Write = null;
-            sWord2Write2 = null;
-            sWord2Read = null;
             sWord2Read2 = null;
 
             if (bFirmwareActive)
@@ -285,15 +278,15 @@ namespace DriveUpgradeTool
             for (i = 1; i < arrLinesBuffer.Length; i++)
             {
                 // The address is sent as flash sends it: in decimal, counted up for each byte.
-                Module1.str2hex(arrLinesBuffer[i].Substring(2, 2), ref uiHexValue);
-                Module1.str2hex(arrLinesBuffer[i].Substring(4, 6), ref uiHexValue2);
+                Module1.str2hex(arrLinesBuffer[i].Substring(2, 2), ref uiByteCount);
+                Module1.str2hex(arrLinesBuffer[i].Substring(4, 6), ref uiAddress);
 
-                k = (int)uiHexValue;
+                k = (int)uiByteCount;
                 k = k * 2;
                 for (j = 10; j <= k; j += 2) // skip firse 5 chars of the line and then use only the data with 2 chars
                 {
                     // write ROM address
-                    objRS232.SendString(sMemory + string.Format("{0:G}", (int)uiHexValue2) + Environment.NewLine); // combine both together
+                    objRS232.SendString(sMemory + string.Format("{0:G}", (int)uiAddress) + Environment.NewLine); // combine both together
                     objTools.delayt(10);
                     // set write flag
                     objRS232.SendString(sMemory2 + Environment.NewLine);
@@ -311,7 +304,7 @@ namespace DriveUpgradeTool
                             bRetCode = false;
                         }
                     }
-                    uiHexValue2++;
+                    uiAddress++;
                 }
             }
 
@@ -470,7 +463,6 @@ namespace DriveUpgradeTool
 
         public bool setCommunicationMode(int mode)
         {
-            int serStar;
             if (nCommMode != mode)
             {
                 nCommMode = mode;
@@ -479,8 +471,7 @@ namespace DriveUpgradeTool
                 // new rate; the delays give it time to change.
                 if ((bMonitorActive) && (nCommMode == 1)) // Drive Monitor and download mode
                 {
-                    serStar = nServoStar;
-                    switch (serStar)
+                    switch (nServoStar)
                     {
                         // Types 1 and 4 take "SB <rate>"; types 2 and 3 take "SB 1 <rate>" and
                         // need the longer 2 s settle.
@@ -585,9 +576,9 @@ namespace DriveUpgradeTool
             bDriveOnline = false;
         }
 
-        public void setCOMPort(string nPort)
+        public void setCOMPort(string port)
         {
-            sComPort = nPort;
+            sComPort = port;
         }
 
         public bool setFunction(int function)
@@ -620,8 +611,8 @@ namespace DriveUpgradeTool
         {
             FileInfo filInfo = null;
             filInfo = new FileInfo(System.Windows.Forms.Application.ExecutablePath);
-            // Function 5 is parameter download; a name with no dot gets ".par" appended.
-            if ((nFunction == 5))
+            // A parameter list whose name has no dot gets ".par" appended.
+            if ((nFunction == FD_parameter))
             {
                 if (!path.Contains("."))
                 {
@@ -769,8 +760,7 @@ namespace DriveUpgradeTool
         public string getFileName()
         {
             // Returns the whole string when it contains no backslash.
-            string fileName = sFullFilePath.Substring(sFullFilePath.LastIndexOf("\\") + 1);
-            return fileName ;
+            return sFullFilePath.Substring(sFullFilePath.LastIndexOf("\\") + 1);
         }
 
         public string getFilePath()
@@ -788,7 +778,6 @@ namespace DriveUpgradeTool
       
         public unsafe bool detDriveValues()
         {
-            IntPtr intPtr;
             string Buffer ;
             bool bRetCode ;
             sbyte* unmanagedPointer;
@@ -809,8 +798,7 @@ namespace DriveUpgradeTool
                 // The version is parsed into hDetServoStar first so its value decides bS300NewHW;
                 // it is then overwritten by the type below.
                 bRetCode = Module1.str2hex(unmanagedPointer, ref hDetServoStar);
-                intPtr = new IntPtr(unmanagedPointer);
-                Marshal.FreeHGlobal(intPtr);
+                Marshal.FreeHGlobal(new IntPtr(unmanagedPointer));
                 if (hDetServoStar >= 1024)
                 {
                     bS300NewHW = true ;
@@ -821,8 +809,7 @@ namespace DriveUpgradeTool
                 }
                 unmanagedPointer = (sbyte*)Marshal.StringToHGlobalAnsi(sServoStar).ToPointer();
                 bRetCode = Module1.str2hex(unmanagedPointer, ref hDetServoStar);
-                intPtr = new IntPtr(unmanagedPointer);
-                Marshal.FreeHGlobal(intPtr);
+                Marshal.FreeHGlobal(new IntPtr(unmanagedPointer));
             }
             // The hex-parsed type must fall in 0x700..0x7FF (type text "07xx") for the POSIO base
             // address to be detected; otherwise sPosIoBaseAddress stays empty.
@@ -837,8 +824,7 @@ namespace DriveUpgradeTool
                 Buffer = readVarFromDrive("OPTION");
                 unmanagedPointer = (sbyte*)Marshal.StringToHGlobalAnsi(Buffer).ToPointer();
                 bRetCode = Module1.str2hex(unmanagedPointer, ref option);
-                intPtr = new IntPtr(unmanagedPointer);
-                Marshal.FreeHGlobal(intPtr);
+                Marshal.FreeHGlobal(new IntPtr(unmanagedPointer));
                 // The high byte of OPTION or OPTION2 being 0x20 selects the base address; OPTION2
                 // is checked last, so it wins when both match.
                 if ((option & 0xFF00) == 0x2000)
@@ -849,8 +835,7 @@ namespace DriveUpgradeTool
                 Buffer = readVarFromDrive("OPTION2");
                 unmanagedPointer = (sbyte*)Marshal.StringToHGlobalAnsi(Buffer).ToPointer();
                 bRetCode = Module1.str2hex(unmanagedPointer, ref option2);
-                intPtr = new IntPtr(unmanagedPointer);
-                Marshal.FreeHGlobal(intPtr);
+                Marshal.FreeHGlobal(new IntPtr(unmanagedPointer));
                 if ((option2 & 0xFF00) == 0x2000)
                 {
                     sPosIoBaseAddress = "30000";
@@ -865,9 +850,7 @@ namespace DriveUpgradeTool
             string sRetVal  = null ;
             int i;
             string[] Buffer ;
-            string sRetCode;
             bool bSendCommandOnce ;
-            string[] sep = null ;
             Buffer = null;
             bSendCommandOnce = true;
             sRetVal = "";
@@ -875,9 +858,6 @@ namespace DriveUpgradeTool
             i = 0;
             DateTime tTimeout500;
             DateTime tTimeout2;
-            int loopCounter = -1;
-            sep = new string[1];
-            sep[0] = Environment.NewLine;
             // A bare newline and buffer discard clear any pending prompt or echo before the real
             // command is sent.
             objRS232.SendString(Environment.NewLine);
@@ -902,7 +882,6 @@ namespace DriveUpgradeTool
                 }
                 if (!string.IsNullOrEmpty(sRetVal))
                 {
-                    loopCounter = sRetVal.IndexOf(var);
                     if (sRetVal.Contains(var.Substring(0, var.Length - 2)))
                     {
                         Buffer = sRetVal.Split("\r\n".ToCharArray());
@@ -911,8 +890,7 @@ namespace DriveUpgradeTool
                         // taken only once the prompt has ended the answer.
                         if ((Buffer[0] == var) && (sRetVal.EndsWith("-->") || sRetVal.EndsWith("MON> ")))
                         {
-                            sRetCode = Buffer[2];
-                            return sRetCode;
+                            return Buffer[2];
                         }
                     }
                     // The command is resent once if no valid answer arrived within 500 ms.
@@ -924,8 +902,7 @@ namespace DriveUpgradeTool
                     }
                 }
             }
-            sRetCode = "";
-            return sRetCode;
+            return "";
         }
     }
 }
