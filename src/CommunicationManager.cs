@@ -36,7 +36,7 @@ namespace DriveUpgradeTool
         /// char_counter is static and shared across instances.
         /// </summary>
         public static int char_counter = 0;
-        private Char LastSignFromBuffer;
+        private Char LastCharFromBuffer;
 
         /// <summary>
         /// Control-character codes used in the serial exchange.
@@ -232,9 +232,9 @@ namespace DriveUpgradeTool
             // once.
             if (iBufferCounter < arrBufferOfCharOfFile.Length)
             {
-                LastSignFromBuffer = Convert.ToChar(arrBufferOfCharOfFile[iBufferCounter]);
+                LastCharFromBuffer = arrBufferOfCharOfFile[iBufferCounter];
                 iBufferCounter++;
-                iReturnValue = Convert.ToInt32(LastSignFromBuffer);
+                iReturnValue = LastCharFromBuffer;
             }
             else
             {
@@ -250,11 +250,10 @@ namespace DriveUpgradeTool
          * line feed and trims the surrounding white spaces*/
         public string getfilename()
         {
-            int char_length;
-            string string_to_be_returned, filename;
+            int char_code;
+            string filename;
 
-            char_length = 0;
-            string_to_be_returned = "";
+            char_code = 0;
             // Any earlier deadline in dtStopTimeWhile is overwritten here, because the field is
             // shared with deactivateFirmWareProgramm.
             dtStopTimeWhile = System.DateTime.Now.AddMilliseconds(ReceiveDelay);
@@ -262,13 +261,13 @@ namespace DriveUpgradeTool
             filename = "";
             do
             {
-                char_length = objRS232.ReceiveCharAsInteger();
+                char_code = objRS232.ReceiveCharAsInteger();
                 // Line feed (10) ends the name and is never appended, so a CR sent before it stays
                 // in the string until Trim removes it. For example, "ABC.TXT\r\n" returns
                 // "ABC.TXT". A negative value (nothing has come yet) is not appended either.
-                if (char_length != 10 && char_length >= 0)
+                if (char_code != 10 && char_code >= 0)
                 {
-                    filename = filename + Convert.ToChar(char_length);  //converts the integer representation of chararcter to char
+                    filename = filename + Convert.ToChar(char_code);  //converts the integer representation of chararcter to char
                 }
                 // The deadline is set once before the loop, so ReceiveDelay (5000 ms) limits the
                 // whole name, not each character. When it runs out, the partial name is dropped
@@ -277,11 +276,9 @@ namespace DriveUpgradeTool
                 {
                     return "NoFileName";
                 }
-            } while (char_length != 10);
+            } while (char_code != 10);
 
-            string_to_be_returned = filename.Trim();
-
-            return string_to_be_returned;
+            return filename.Trim();
         }
 
         #region events
