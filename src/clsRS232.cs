@@ -30,13 +30,11 @@ namespace DriveUpgradeTool
         public bool OpenSerialPort()
         {
             // The default 38400 baud differs from the 9600 set in the constructor.
-            bool bRet_ = OpenSerialPort("COM1", 38400);
-            return bRet_;
+            return OpenSerialPort("COM1", 38400);
         }
         public bool OpenSerialPort(string strComPort_)
         {
-            bool bRet_ = OpenSerialPort(strComPort_, 38400);
-            return bRet_;
+            return OpenSerialPort(strComPort_, 38400);
         }
         public bool OpenSerialPort(string strComPort_, int ibaudrate_)
         {
@@ -122,8 +120,7 @@ namespace DriveUpgradeTool
         }
         public String ReceiveCommand(string strCommand)
         {
-            String strRet_ = ReceiveCommand(strCommand, 10);
-            return strRet_;
+            return ReceiveCommand(strCommand, 10);
         }
         public String ReceiveCommand(string strCommand, double dblWaitTimeInSEC)
         {

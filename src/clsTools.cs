@@ -53,13 +53,11 @@ namespace DriveUpgradeTool
 
         public String FileOpenDialog()
         {
-            String strRet_ = FileOpenDialog("", "All files (*.*)|*.*");
-            return strRet_;
+            return FileOpenDialog("", "All files (*.*)|*.*");
         }
         public String FileOpenDialog(String strdirectory)
         {
-            String strRet_ = FileOpenDialog(strdirectory, "All files (*.*)|*.*");
-            return strRet_;
+            return FileOpenDialog(strdirectory, "All files (*.*)|*.*");
         }
         public String FileOpenDialog(String strdirectory, String strfilter)
         {
@@ -103,7 +101,6 @@ namespace DriveUpgradeTool
         public void WriteTextFile(String FileName, bool AddLines, String StringForFile, bool CrLf)
         {
             StreamWriter sw_ = null;							// opens or creates a new file
-            Exception exc_ = null;
 
             try
             {
@@ -123,12 +120,11 @@ namespace DriveUpgradeTool
             }
             catch (Exception ex)
             {
-                exc_ = ex;
                 // Wraps the error in a plain Exception, so the original exception type is lost to
                 // callers.
-                throw new Exception("TextFileWrite([Pls check the start-directory]): EXCEPTION: " + exc_.Message + "| " +
+                throw new Exception("TextFileWrite([Pls check the start-directory]): EXCEPTION: " + ex.Message + "| " +
                       Environment.NewLine +
-                      "STACK-TRACE: " + exc_.StackTrace);
+                      "STACK-TRACE: " + ex.StackTrace);
             }
             finally
             {
@@ -141,12 +137,10 @@ namespace DriveUpgradeTool
 
         public String ReadTextFile(String FileName)
         {
-            Exception exc_ = null;
             StreamReader sr_ = null;
 
             String strRet_ = null;
             sr_ = null;
-            exc_ = null;
             try
             {
                 if (File.Exists(FileName))							// take file only if it exists
@@ -166,10 +160,9 @@ namespace DriveUpgradeTool
             }
             catch (Exception ex)
             {
-                exc_ = ex;
-                throw new Exception("clsTools(): EXCEPTION: " + exc_.Message + "| " +
+                throw new Exception("clsTools(): EXCEPTION: " + ex.Message + "| " +
                       Environment.NewLine +
-                      "STACK-TRACE: " + exc_.StackTrace);
+                      "STACK-TRACE: " + ex.StackTrace);
             }
             finally
             {
@@ -182,13 +175,11 @@ namespace DriveUpgradeTool
 
         public String DialogOKCancel()
         {
-            string strRet_ = DialogOKCancel("User can do something!", "User must give any input!!!");
-            return strRet_;
+            return DialogOKCancel("User can do something!", "User must give any input!!!");
         }
         public String DialogOKCancel(string strMessage)
         {
-            string strRet_ = DialogOKCancel(strMessage, "User must give any input!!!");
-            return strRet_;
+            return DialogOKCancel(strMessage, "User must give any input!!!");
         }
         public String DialogOKCancel(string strMessage, string strName)
         {
